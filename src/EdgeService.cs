@@ -682,44 +682,44 @@ namespace EgMDiag
             bool bret = true;
 
             // マスタプロパティ
-            bret |= GetTagValueTagCls(ref Cycle, (UInt64)0);
-            bret |= GetTagValueTagCls(ref Cycle_SMART, (UInt64)0);
-            bret |= GetTagValueTagPropCls(ref Diag_CpuUseTH, 90.0f);
+            bret &= GetTagValueTagCls(ref Cycle, (UInt64)0);
+            bret &= GetTagValueTagCls(ref Cycle_SMART, (UInt64)0);
+            bret &= GetTagValueTagPropCls(ref Diag_CpuUseTH, 90.0f);
             // The default of 3072 is compared against working set bytes divided by 1048576, which
             // is MB.
-            bret |= GetTagValueTagPropCls(ref Diag_MemUseTH, 3072.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_MemUseTH, 3072.0f);
             // Disk thresholds default to 0.0. In "small" mode, free space below 0 never occurs, so
             // drives report OK unless a limit is configured.
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_A_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_B_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_C_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_D_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_E_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_F_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_G_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_H_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_I_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_J_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_K_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_L_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_M_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_N_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_O_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_P_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_Q_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_R_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_S_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_T_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_U_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_V_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_W_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_X_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_Y_TH, 0.0f);
-            bret |= GetTagValueTagPropCls(ref Diag_DiskSpace_Z_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_A_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_B_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_C_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_D_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_E_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_F_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_G_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_H_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_I_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_J_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_K_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_L_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_M_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_N_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_O_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_P_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_Q_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_R_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_S_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_T_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_U_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_V_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_W_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_X_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_Y_TH, 0.0f);
+            bret &= GetTagValueTagPropCls(ref Diag_DiskSpace_Z_TH, 0.0f);
             // 2592000 is 30 × 86400.
-            bret |= GetTagValueTagPropCls(ref Diag_OpeTimeTH, (UInt64)2592000);
-            bret |= GetTagValueTagPropCls(ref Diag_AccErrTH, (UInt32)1);
-            bret |= GetTagValueTagCls(ref AutoRun, false);
+            bret &= GetTagValueTagPropCls(ref Diag_OpeTimeTH, (UInt64)2592000);
+            bret &= GetTagValueTagPropCls(ref Diag_AccErrTH, (UInt32)1);
+            bret &= GetTagValueTagCls(ref AutoRun, false);
 
             return bret;
         }
