@@ -1004,6 +1004,9 @@ namespace EgMDiag
         /// </summary>
         private void ExecuteDlgOutTagRefOUT()
         {
+            // The cycle loop and messages 12603 and 250 run passes on different threads, so
+            // passes run one at a time.
+            Monitor.Enter(TagOutTb);
             try
             {
                 if ((bool)ServiceIndRun.Value == false)
@@ -1131,6 +1134,10 @@ namespace EgMDiag
             {
                 PrintLog("ERR", MethodInfo.GetCurrentMethod().Name + " : " + e.Message);
                 return;
+            }
+            finally
+            {
+                Monitor.Exit(TagOutTb);
             }
         }
 
