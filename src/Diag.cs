@@ -19,31 +19,26 @@ namespace EgMDiag
             {
                 // Any nonzero status counts as failure, and refValue may still hold whatever the
                 // call wrote.
-                if (this.EGS.EGAPI.EgMDiagExecute_PfmCntGet(PCounterName_All, ref refValue) != 0)
+                if (EGS.EGAPI.EgMDiagExecute_PfmCntGet(PCounterName_All, ref refValue) != 0)
                 {
                     return false;
                 }
                 return true;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                Exception exception = exception1;
-                this.EGS.PrintLog("ERR", "FATAL ERROR : {0}", new string[]
-                {
-                MethodBase.GetCurrentMethod().Name + " : " + exception.Message
-                });
+                EGS.PrintLog("ERR", "FATAL ERROR : {0}", MethodBase.GetCurrentMethod().Name + " : " + exception.Message);
                 return false;
             }
         }
 
         public bool GetAccError(bool erroutputed, ref int errcount)
         {
-            bool flag;
-            bool flag1 = false;
+            bool bret = false;
             try
             {
                 List<MDiagDeviceMgr.DevErrST> devErrSTs = new List<MDiagDeviceMgr.DevErrST>();
-                flag1 = dev.GetDiEnumDeviceInfoErr(ref devErrSTs);
+                bret = dev.GetDiEnumDeviceInfoErr(ref devErrSTs);
                 // errcount is written only when at least one error is found; with none, it keeps
                 // the caller's value.
                 if (devErrSTs.Count > 0)
@@ -51,23 +46,17 @@ namespace EgMDiag
                     errcount = devErrSTs.Count;
                     foreach (MDiagDeviceMgr.DevErrST devErrST in devErrSTs)
                     {
-                        EGS.PrintLog("ERR", "{0}", new string[] { devErrST.ErrMessage });
+                        EGS.PrintLog("ERR", "{0}", devErrST.ErrMessage);
                     }
                 }
-                flag = flag1;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                Exception exception = exception1;
-                EGS.PrintLog("ERR", "FATAL ERROR : {0}", new string[]
-                {
-                MethodBase.GetCurrentMethod().Name + " : " + exception.Message
-                });
+                EGS.PrintLog("ERR", "FATAL ERROR : {0}", MethodBase.GetCurrentMethod().Name + " : " + exception.Message);
                 // If the enumeration call returned before the exception (for example, a log write
                 // threw), its result is still returned; otherwise this is false.
-                flag = flag1;
             }
-            return flag;
+            return bret;
         }
     }
 }
