@@ -336,8 +336,6 @@ namespace EgMDiag
         /// <returns>正常に終了ならゼロ</returns>
         public int Startup(EgMDiag.MainWindow Main)
         {
-            int ret;
-
             // Startup order matters. The real service name must be known before CreateMntTag
             // builds tag names, and tags must exist before SetErrorID and GetProperty write to
             // them.
@@ -1160,7 +1158,7 @@ namespace EgMDiag
                 // Pre-set so that the caller's target holds the default when the method returns
                 // false.
                 target = defvalue;
-                object tmp2 = new object();
+                object readValue = new object();
 
                 // Strings need their declared Size first, so they go through fnTagReadString
                 // instead of EgTagRead.
@@ -1173,7 +1171,7 @@ namespace EgMDiag
                 }
                 else
                 {
-                    retget = EGAPI.EgTagRead(TagName, ref tmp2, false);
+                    retget = EGAPI.EgTagRead(TagName, ref readValue, false);
                     if (retget != 0)
                     {
                         return false;
@@ -1185,40 +1183,40 @@ namespace EgMDiag
                     case EGDEFINE.egTagDataType.BOOL:
                         // Convert.* accepts any convertible source, which yields the exact boxed
                         // type that the tag classes' exact-cast setters require.
-                        target = (bool)((retget == 0) ? Convert.ToBoolean(tmp2) : (bool)defvalue);
+                        target = (retget == 0) ? Convert.ToBoolean(readValue) : (bool)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.SB:
-                        target = (sbyte)((retget == 0) ? Convert.ToSByte(tmp2) : (SByte)defvalue);
+                        target = (retget == 0) ? Convert.ToSByte(readValue) : (SByte)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.UB:
-                        target = (byte)((retget == 0) ? Convert.ToByte(tmp2) : (Byte)defvalue);
+                        target = (retget == 0) ? Convert.ToByte(readValue) : (Byte)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.SW:
-                        target = (short)((retget == 0) ? Convert.ToInt16(tmp2) : (Int16)defvalue);
+                        target = (retget == 0) ? Convert.ToInt16(readValue) : (Int16)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.UW:
-                        target = (ushort)((retget == 0) ? Convert.ToUInt16(tmp2) : (UInt16)defvalue);
+                        target = (retget == 0) ? Convert.ToUInt16(readValue) : (UInt16)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.SD:
-                        target = (int)((retget == 0) ? Convert.ToInt32(tmp2) : (Int32)defvalue);
+                        target = (retget == 0) ? Convert.ToInt32(readValue) : (Int32)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.UD:
-                        target = (uint)((retget == 0) ? Convert.ToUInt32(tmp2) : (UInt32)defvalue);
+                        target = (retget == 0) ? Convert.ToUInt32(readValue) : (UInt32)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.SL:
-                        target = (long)((retget == 0) ? Convert.ToInt64(tmp2) : (Int64)defvalue);
+                        target = (retget == 0) ? Convert.ToInt64(readValue) : (Int64)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.VD:
-                        target = (ulong)((retget == 0) ? Convert.ToUInt64(tmp2) : (UInt64)defvalue);
+                        target = (retget == 0) ? Convert.ToUInt64(readValue) : (UInt64)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.F:
-                        target = (float)((retget == 0) ? Convert.ToSingle(tmp2) : (Single)defvalue);
+                        target = (retget == 0) ? Convert.ToSingle(readValue) : (Single)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.DF:
-                        target = (double)((retget == 0) ? Convert.ToDouble(tmp2) : (Double)defvalue);
+                        target = (retget == 0) ? Convert.ToDouble(readValue) : (Double)defvalue;
                         break;
                     case EGDEFINE.egTagDataType.S:
-                        target = (string)((retget == 0) ? strtemp : "");
+                        target = (retget == 0) ? strtemp : "";
                         break;
                     default:
                         break;
@@ -1237,8 +1235,6 @@ namespace EgMDiag
             object temp = new object();
             try
             {
-                EGDEFINE.egTagDataType retType = myTag.Type;
-                string strTagName = myTag.TagName;
                 Boolean tmpret = GetTagValue(myTag.TagName, myTag.Type, defvalue, ref temp);
                 if (tmpret)
                 {
@@ -1256,17 +1252,15 @@ namespace EgMDiag
         public Boolean GetTagValueTagPropCls(ref TagPropTHCls myTag, object defvalue)
         {
             object temp = new object();
-            String tmp;
             try
             {
-                tmp = myTag.TagName;
                 // On failure, both Value and the threshold mode stay as they were.
                 if (GetTagValue(myTag.TagName, myTag.Type, defvalue, ref temp))
                 {
                     myTag.Value = temp;
                     // The mode is read from the threshold tag's own Address property, not from the
                     // value.
-                    myTag.IsTargetIsBig = IsTargetBigFlag(tmp);
+                    myTag.IsTargetIsBig = IsTargetBigFlag(myTag.TagName);
                     return true;
                 }
                 else
@@ -1336,8 +1330,6 @@ namespace EgMDiag
 
                 if (ret != 0)
                 {
-                    string s = "Error EgTagGetProperty. Name = " + TagName + "  ErrorId = " + ret.ToString();
-
                     return ret;
                 }
 
@@ -1678,9 +1670,8 @@ namespace EgMDiag
         /// <param name="args">入ってきた引数</param>
         public void PrintLog(string stMode, string stFormatMess, params string[] args)
         {
-            string stTemp = null;
             //文字列中の%対策。
-            stTemp = stFormatMess.Replace("%", "%%");
+            string stTemp = stFormatMess.Replace("%", "%%");
             // Logging failures are swallowed so that a logging error never interrupts the
             // diagnostic paths that call this.
             try
