@@ -85,7 +85,7 @@ namespace EgMDiag
             /// <summary>
             /// 診断ステータス
             /// </summary>
-            public SByte Status = -1;
+            public SByte Status = DIAG_THRESULT_NOTCHECK;
             /// <summary>
             /// TBの処理が有効/無効
             /// </summary>
@@ -527,39 +527,39 @@ namespace EgMDiag
             ThreadCnt = new MntTagCls(GetServiceTagName("ThreadCnt"), EGDEFINE.egTagDataType.UD);
 
             // マスタプロパティ
-            Diag_CpuUseTH = new TagPropTHCls(GetServiceTagName("CpuUseTH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_MemUseTH = new TagPropTHCls(GetServiceTagName("MemUseTH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_OpeTimeTH = new TagPropTHCls(GetServiceTagName("OpeTimeTH"), EGDEFINE.egTagDataType.VD, -1);
-            Diag_AccErrTH = new TagPropTHCls(GetServiceTagName("AccErrTH"), EGDEFINE.egTagDataType.UD, -1);
+            Diag_CpuUseTH = new TagPropTHCls(GetServiceTagName("CpuUseTH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_MemUseTH = new TagPropTHCls(GetServiceTagName("MemUseTH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_OpeTimeTH = new TagPropTHCls(GetServiceTagName("OpeTimeTH"), EGDEFINE.egTagDataType.VD, DIAG_THMODE_NOTDEFINE);
+            Diag_AccErrTH = new TagPropTHCls(GetServiceTagName("AccErrTH"), EGDEFINE.egTagDataType.UD, DIAG_THMODE_NOTDEFINE);
 
             Cycle_SMART = new MntTagCls(GetServiceTagName("Cycle_SMART"), EGDEFINE.egTagDataType.VD);
 
-            Diag_DiskSpace_A_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_A_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_B_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_B_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_C_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_C_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_D_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_D_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_E_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_E_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_F_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_F_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_G_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_G_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_H_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_H_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_I_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_I_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_J_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_J_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_K_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_K_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_L_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_L_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_M_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_M_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_N_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_N_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_O_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_O_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_P_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_P_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_Q_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_Q_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_R_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_R_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_S_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_S_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_T_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_T_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_U_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_U_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_V_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_V_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_W_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_W_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_X_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_X_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_Y_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_Y_TH"), EGDEFINE.egTagDataType.F, -1);
-            Diag_DiskSpace_Z_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_Z_TH"), EGDEFINE.egTagDataType.F, -1);
+            Diag_DiskSpace_A_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_A_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_B_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_B_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_C_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_C_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_D_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_D_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_E_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_E_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_F_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_F_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_G_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_G_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_H_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_H_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_I_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_I_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_J_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_J_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_K_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_K_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_L_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_L_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_M_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_M_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_N_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_N_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_O_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_O_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_P_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_P_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_Q_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_Q_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_R_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_R_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_S_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_S_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_T_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_T_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_U_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_U_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_V_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_V_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_W_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_W_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_X_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_X_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_Y_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_Y_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
+            Diag_DiskSpace_Z_TH = new TagPropTHCls(GetServiceTagName("DiskSpace_Z_TH"), EGDEFINE.egTagDataType.F, DIAG_THMODE_NOTDEFINE);
         }
 
         /// <summary>
@@ -864,7 +864,7 @@ namespace EgMDiag
         private void CheckWriteTagTH(ref EdgeService.TB_DIAG Diag, object value)
         {
             SByte res;
-            if ((Diag.CheckValue != null) && (Diag.CheckValue.IsTargetIsBig != -1))
+            if ((Diag.CheckValue != null) && (Diag.CheckValue.IsTargetIsBig != DIAG_THMODE_NOTDEFINE))
             {
                 res = Diag.CheckValue.CheckTH(value);
                 Diag.StatusTag.Value = (object)res;
@@ -1932,9 +1932,10 @@ namespace EgMDiag
             public string TagName = "";             // TAG名
             /// <summary>
             /// Set from the threshold tag's Address property when the value is read successfully.
-            /// It stays at the constructor argument (-1 in every call shown) if the read fails.
+            /// It stays at the constructor argument (DIAG_THMODE_NOTDEFINE in every call shown) if the
+            /// read fails.
             /// </summary>
-            public SByte IsTargetIsBig = -1;         // BIG=1, SMALL=0, UNKNOWN=-1
+            public SByte IsTargetIsBig = DIAG_THMODE_NOTDEFINE;         // BIG=1, SMALL=0, UNKNOWN=-1
 
             /// <summary>
             /// セットされた値
@@ -2054,7 +2055,7 @@ namespace EgMDiag
                 // Starts at -1 (not checked), so a value whose boxed type differs from the
                 // threshold's type is never judged. For example, a UInt64 passed against an F
                 // threshold leaves -1.
-                SByte ret = -1;
+                SByte ret = DIAG_THRESULT_NOTCHECK;
 
                 switch (Type)
                 {
@@ -2068,11 +2069,11 @@ namespace EgMDiag
                             // 95.0 against 90.0 gives 0, and 90.0 against 90.0 gives 1.
                             if ((UInt32)TargetValue > (UInt32)Value)
                             {
-                                ret = 0;
+                                ret = DIAG_THRESULT_ERR;
                             }
                             else
                             {
-                                ret = 1;
+                                ret = DIAG_THRESULT_OK;
                             }
                         }
                         break;
@@ -2082,11 +2083,11 @@ namespace EgMDiag
                         {
                             if ((UInt64)TargetValue > (UInt64)Value)
                             {
-                                ret = 0;
+                                ret = DIAG_THRESULT_ERR;
                             }
                             else
                             {
-                                ret = 1;
+                                ret = DIAG_THRESULT_OK;
                             }
                         }
                         break;
@@ -2097,11 +2098,11 @@ namespace EgMDiag
 
                             if ((Single)TargetValue > (Single)Value)
                             {
-                                ret = 0;
+                                ret = DIAG_THRESULT_ERR;
                             }
                             else
                             {
-                                ret = 1;
+                                ret = DIAG_THRESULT_OK;
                             }
                         }
                         break;
@@ -2121,7 +2122,7 @@ namespace EgMDiag
             {
                 // Starts at -1 (not checked), so a value whose type differs from the threshold's
                 // type is left unjudged.
-                SByte ret = -1;
+                SByte ret = DIAG_THRESULT_NOTCHECK;
 
                 switch (Type)
                 {
@@ -2133,11 +2134,11 @@ namespace EgMDiag
                             // against a limit of 10.0 gives 0.
                             if ((UInt32)TargetValue < (UInt32)Value)
                             {
-                                ret = 0;
+                                ret = DIAG_THRESULT_ERR;
                             }
                             else
                             {
-                                ret = 1;
+                                ret = DIAG_THRESULT_OK;
                             }
                         }
                         break;
@@ -2147,11 +2148,11 @@ namespace EgMDiag
                         {
                             if ((UInt64)TargetValue < (UInt64)Value)
                             {
-                                ret = 0;
+                                ret = DIAG_THRESULT_ERR;
                             }
                             else
                             {
-                                ret = 1;
+                                ret = DIAG_THRESULT_OK;
                             }
                         }
                         break;
@@ -2161,11 +2162,11 @@ namespace EgMDiag
                         {
                             if ((Single)TargetValue < (Single)Value)
                             {
-                                ret = 0;
+                                ret = DIAG_THRESULT_ERR;
                             }
                             else
                             {
-                                ret = 1;
+                                ret = DIAG_THRESULT_OK;
                             }
                         }
                         break;
@@ -2195,7 +2196,7 @@ namespace EgMDiag
                 }
                 else
                 {
-                    return -1;
+                    return DIAG_THRESULT_NOTCHECK;
                 }
             }
         }
