@@ -191,7 +191,7 @@ namespace EgMDiag
         /// <summary>
         /// EdgeService初期化進捗
         /// </summary>
-        public byte InitState = (byte)0;   // INIT_START:0   INIT_NOT_DEFINE:1  INIT_RUN:2  INIT_END:3
+        public byte InitState = 0;   // INIT_START:0   INIT_NOT_DEFINE:1  INIT_RUN:2  INIT_END:3
 
         //------------------------------------ 一般化・共通化していないので以下のリンクが画面側に作られています
         // 更新して使う共通TAG実装方法
@@ -579,7 +579,7 @@ namespace EgMDiag
         public Boolean CheckInitEnd()
         {
             // 3 is the "initialization finished" value set at the end of Startup.
-            if ((byte)InitState == 3)
+            if (InitState == 3)
             {
                 return (true);
             }
@@ -593,7 +593,7 @@ namespace EgMDiag
         public Boolean CheckInitRun()
         {
             // 2 means a start message arrived while Startup was still running.
-            if ((byte)InitState == 2)
+            if (InitState == 2)
             {
                 return (true);
             }
@@ -609,7 +609,7 @@ namespace EgMDiag
             try
             {
                 // サービス状態出力用　ServiceIndRun ＝ ON
-                ServiceIndRun.Value = (Boolean)true;
+                ServiceIndRun.Value = true;
                 return 0;
             }
             catch (Exception e)
@@ -626,17 +626,17 @@ namespace EgMDiag
         public void SetErrorID(UInt32 _ErrorID)
         {
             // エラーID更新
-            ErrorID.Value = (UInt32)_ErrorID;
+            ErrorID.Value = _ErrorID;
 
             if (_ErrorID == 0)
             {
                 // Error OFF
-                ServiceIndError.Value = (bool)false;
+                ServiceIndError.Value = false;
             }
             else
             {
                 // Error ON
-                ServiceIndError.Value = (bool)true;
+                ServiceIndError.Value = true;
             }
         }
 
@@ -664,7 +664,7 @@ namespace EgMDiag
             ret |= EGAPI.EgTagCreate($"SERVICE.{GetServiceName()}.Run", (ushort)EGDEFINE.egTagDataType.BOOL, 1, "", "service runnning");
 
             // ステータス、エラー、ＩＤ初期化
-            ServiceIndError.Value = (Boolean)false;
+            ServiceIndError.Value = false;
             ErrorID.Value = (UInt32)0;
             // 試験用の Trigger /Button 用に作成
             ExecuteCnt.Value = (UInt32)0;
@@ -807,7 +807,7 @@ namespace EgMDiag
                 if (EGAPI.EGFW.tagRef_OUT_List.Count < 1)
                 {
                     PrintLog("ERR", "Stop OUT Service. Because TagRef(TagRefs_OUT) is NULL.");
-                    SetErrorID((UInt32)49);
+                    SetErrorID(49);
                     return;
                 }
 
@@ -843,7 +843,7 @@ namespace EgMDiag
 
 
                             // スリープ
-                            Thread.Sleep(TimeSpan.FromSeconds((double)(UInt64)Cycle.Value));
+                            Thread.Sleep(TimeSpan.FromSeconds((UInt64)Cycle.Value));
                             // セマフォ解放
                             trdInfo.hTrigSem.Release();
                         }
@@ -867,7 +867,7 @@ namespace EgMDiag
             if ((Diag.CheckValue != null) && (Diag.CheckValue.IsTargetIsBig != DIAG_THMODE_NOTDEFINE))
             {
                 res = Diag.CheckValue.CheckTH(value);
-                Diag.StatusTag.Value = (object)res;
+                Diag.StatusTag.Value = res;
             }
             else
             {
@@ -1101,7 +1101,7 @@ namespace EgMDiag
                             string SMARTName = "N/A";
                             // key1 was stored as a boxed byte. The (byte) unbox requires exactly
                             // that type before it is widened to int.
-                            EGAPI.EgMDiagGetSMARTDiskName(diskExecInfo, (int)(byte)item.Value.key1, ref SMARTName);
+                            EGAPI.EgMDiagGetSMARTDiskName(diskExecInfo, (byte)item.Value.key1, ref SMARTName);
                             EGAPI.EgTagWriteString(item.Key, SMARTName);
                         }
                         else if (item.Value.tbKey == TAG_TBKEY.SMART_CURRENT)
@@ -1113,14 +1113,14 @@ namespace EgMDiag
                             // Reads the diskExecInfo filled by the SMART thread. Before the first
                             // SMART cycle, this reads whatever the structure holds from
                             // CreateMntTag.
-                            EGAPI.EgMDiagGetSMARTValue(diskExecInfo, (int)(byte)item.Value.key1, (int)(byte)item.Value.key2, ref SMARTCurrent, ref SMARTStatus);
+                            EGAPI.EgMDiagGetSMARTValue(diskExecInfo, (byte)item.Value.key1, (byte)item.Value.key2, ref SMARTCurrent, ref SMARTStatus);
                             EGAPI.EgTagWriteByEntry(item.Value.Entry, SMARTCurrent);
                         }
                         else if (item.Value.tbKey == TAG_TBKEY.SMART_STATUS)
                         {
                             byte SMARTCurrent = 0;
                             byte SMARTStatus = 4;
-                            EGAPI.EgMDiagGetSMARTValue(diskExecInfo, (int)(byte)item.Value.key1, (int)(byte)item.Value.key2, ref SMARTCurrent, ref SMARTStatus);
+                            EGAPI.EgMDiagGetSMARTValue(diskExecInfo, (byte)item.Value.key1, (byte)item.Value.key2, ref SMARTCurrent, ref SMARTStatus);
                             EGAPI.EgTagWriteByEntry(item.Value.Entry, SMARTStatus);
                         }
                     }
@@ -1612,7 +1612,7 @@ namespace EgMDiag
         {
             try
             {
-                ServiceIndRun.Value = (bool)false;
+                ServiceIndRun.Value = false;
                 return 0;
             }
             catch (Exception e)
@@ -1710,7 +1710,7 @@ namespace EgMDiag
                 if (EGAPI.EGFW.tagRef_OUT_List.Count < 1)
                 {
                     PrintLog("ERR", "Stop OUT Service. Because TagRef(TagRefs_OUT) is NULL.");
-                    SetErrorID((UInt32)49);
+                    SetErrorID(49);
                     return;
                 }
 
@@ -1748,7 +1748,7 @@ namespace EgMDiag
                                 ThreadCnt.Value = trdInfo.uiOpeCnt;
                             }
                             // スリープ
-                            Thread.Sleep(TimeSpan.FromMinutes((double)(UInt64)Cycle_SMART.Value));
+                            Thread.Sleep(TimeSpan.FromMinutes((UInt64)Cycle_SMART.Value));
                             // セマフォ解放
                             trdInfo.hTrigSem.Release();
                         }
@@ -1885,7 +1885,7 @@ namespace EgMDiag
                         break;
 
                     case EGDEFINE.egTagDataType.BOOL:
-                        _Value = (Boolean)false;
+                        _Value = false;
                         break;
 
                     case EGDEFINE.egTagDataType.SB:
@@ -1917,7 +1917,7 @@ namespace EgMDiag
                         break;
 
                     case EGDEFINE.egTagDataType.S:
-                        _Value = (string)"";
+                        _Value = "";
                         break;
                 }
             }
